@@ -22,6 +22,13 @@ namespace Welririx.Billing
 		private void InitializeComponent()
 		{    
 			this.Load += new System.EventHandler(this.Page_Load);
+			this.Controls.Add(new EditBox { ID = "ebInstallmentYearlyScheduledate", LabelText = "Yearly Schedule Date" });
+			NavigationBar l_nbInstallmentSchedule = new NavigationBar { ID = "nbInstallmentSchedule" };
+			l_nbInstallmentSchedule.Items.Add(new MenuCommand("Save", "OnSaveInstallmentSchedule"));
+			l_nbInstallmentSchedule.Items.Add(new MenuCommand("Load", "OnClickScheduleLoad"));
+			this.Controls.Add(l_nbInstallmentSchedule);
+			this.Controls.Add(new UserControlContainer { ID = "UCCInstallmentSchedule" });
+			this.Controls.Add(new GroupArea { ID = "gaInstallmentSetup" });
 		}
 		#endregion
 	}

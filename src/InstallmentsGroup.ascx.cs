@@ -2,7 +2,6 @@ namespace Welririx.Billing
 {
 	using System;
 	using Welririx.UI.Web.Controls;
-	using Welririx.Core.Business;
 
 	public class InstallmentsGroup : System.Web.UI.UserControl
 	{
@@ -10,8 +9,18 @@ namespace Welririx.Billing
 		protected Welririx.UI.Web.Controls.EditBox ebInstallmentGroupName;
 		protected Welririx.UI.Web.Controls.EditBox ebInstallmentDesc;
 		protected Welririx.UI.Web.Controls.CheckBox chk;
-		protected Welririx.UI.Web.Controls.Label lblCurrentDefaultGroup;
+		protected Welririx.UI.Web.Controls.Label lblDefaultGroup;
 		protected Welririx.UI.Web.Controls.DropDownBox ddlInstallmentPlanType;
+
+		public InstallmentsGroup()
+		{
+			Controls.Add(gaInstallmentGroup = new GroupArea { ID = "gaInstallmentGroup" });
+			gaInstallmentGroup.Controls.Add(ebInstallmentGroupName = new EditBox { ID = "ebInstallmentGroupName", Binding = "InstallmentGroup.GroupCode", Required = true });
+			gaInstallmentGroup.Controls.Add(ebInstallmentDesc = new EditBox { ID = "ebInstallmentDesc", Binding = "InstallmentGroup.Description" });
+			gaInstallmentGroup.Controls.Add(chk = new CheckBox { ID = "chk", Binding = "InstallmentGroup.DefaultGroupFlag" });
+			gaInstallmentGroup.Controls.Add(ddlInstallmentPlanType = new DropDownBox { ID = "ddlInstallmentPlanType", Binding = "InstallmentGroup.GroupType" });
+			gaInstallmentGroup.Controls.Add(lblDefaultGroup = new Label { ID = "lblDefaultGroup" });
+		}
 
 		protected void Page_Load(object sender, System.EventArgs e)
 		{

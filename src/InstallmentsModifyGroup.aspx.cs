@@ -22,6 +22,7 @@ namespace Welririx.Billing
 		private void InitializeComponent()
 		{    
 			this.Load += new System.EventHandler(this.Page_Load);
+			this.Controls.Add(new UserControlContainer { ID = "UCCInstallmentGroup" });
 		}
 		#endregion
 	}

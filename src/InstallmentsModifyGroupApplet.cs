@@ -2,9 +2,7 @@ namespace Welririx.Billing
 {
 	using System;
 	using Welririx.Core;
-	using Welririx.Core.Business;
 	using Welririx.Core.ServerApplication;
-	using Welririx.Core.ServerApplication.KernelComponents;
 	using Welririx.UI.Web;
 	using Welririx.UI.Web.Controls;
 
@@ -21,7 +19,7 @@ namespace Welririx.Billing
 		#region Private/Protected/Friend Constants
 
 		private const string m_INSTALLMENTGROUPMoniker	= "Welririx.Billing.InstallmentGroup";
-		private const string m_INSTALLMENTGROUPSMoniker = "Welririx.Billing.InstallmentgroupCollection";
+		private const string m_INSTALLMENTGROUPSMoniker = "Welririx.Billing.InstallmentGroupCollection";
 		private const string m_INSTALLMENTSCHEMESMoniker = "Welririx.Billing.InstallmentSchemeCollection";
 		
 		private const string m_INSTALLMENTGROUPUCC		= "UCCInstallmentGroup";
@@ -294,6 +292,7 @@ namespace Welririx.Billing
 				IInstallmentGroupCollection l_oInstallmentGroupCollection = this.NewComponent(m_INSTALLMENTGROUPSMoniker) as IInstallmentGroupCollection;
 				if ( l_oInstallmentGroupCollection != null )
 				{
+					l_oResult += l_oInstallmentGroupCollection.Load();
 					foreach ( IInstallmentGroup l_oInstallmentGroup in l_oInstallmentGroupCollection )
 					{
 						if ( l_oInstallmentGroup.InstallmentGroupKey != p_objInstallmentGroup.InstallmentGroupKey && l_oInstallmentGroup.DefaultGroupFlag )

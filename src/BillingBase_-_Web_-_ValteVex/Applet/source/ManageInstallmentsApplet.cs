@@ -3,11 +3,9 @@ using System.Collections;
 using System.Data;
 
 using Welririx.Core;
-using Welririx.Core.Business;
 using Welririx.Core.ServerApplication;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.Events;
 
 namespace Welririx.Billing
 {

@@ -8,11 +8,9 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data;
 using Welririx.Core;
-using Welririx.UI;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
-using Welririx.Security;
-using Welririx.Core.Business;
+using ServerApplication = Welririx.Core.ServerApplication;
 
 namespace Welririx.Billing
 {
@@ -228,7 +226,7 @@ namespace Welririx.Billing
 							if(oInstallmentPlan != null)
 							{
 								DataTable dtInstallmentPlan = (DataTable) oInstallmentPlan ;					
-								if(objInstallmentScheme.InstallmentSchemeKey > 1)
+								if(objInstallmentScheme.InstallmentSchemeKey > 0)
 								{
 									bool bIsValidScheme = true ;
 									if(objInstallmentScheme.IsDirty("SchemeCode")) 
@@ -668,8 +666,8 @@ namespace Welririx.Billing
 																		objInstallmentPlan.InstallmentPlanKey,
 																		objInstallmentPlan.PlanCode,
 																		objInstallmentPlan.Description,
-																		objInstallmentPlan.BillingCycle,
-																		objInstallmentPlan.AccountClass,
+																		objInstallmentPlan.BillingCycle.Code,
+																		objInstallmentPlan.AccountClass.Code,
 																		"None"
 																	});
 						}
@@ -897,7 +895,7 @@ namespace Welririx.Billing
 				if(objInstallmentScheme != null)
 				{
 					int iSchemeKey = objInstallmentScheme.InstallmentSchemeKey;
-					if(iSchemeKey > 1)
+					if(iSchemeKey > 0)
 					{
 						IInstallmentPlanCollection objInstallmentPlanCollection = NewComponent(m_INSTALLMENTPLANSMoniker) as IInstallmentPlanCollection;
 						if(objInstallmentPlanCollection != null)

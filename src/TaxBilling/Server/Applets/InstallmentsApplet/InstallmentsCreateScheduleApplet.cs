@@ -7,11 +7,8 @@ namespace Welririx.Billing
     using System.Text.RegularExpressions;
     using Welririx.Core;
     using Welririx.Core.Security.Authentication;
-    using Welririx.Core.Persistence;
-    using Welririx.Core.Business;
     using Welririx.UI.Web;
     using Welririx.UI.Web.Controls;
-    using Welririx.Core.Collections;
     using Welririx.Utility;
     #endregion
 
