@@ -39,7 +39,3 @@ CREATE TABLE IF NOT EXISTS InstallmentPlanBillSchedule
 	InstallmentSequence		INTEGER NOT NULL,
 	IssueDate				TEXT NOT NULL
 );
-
-CREATE INDEX IF NOT EXISTS IX_InstallmentScheme_Group ON InstallmentScheme (InstallmentGroupKey);
-CREATE INDEX IF NOT EXISTS IX_InstallmentPlan_Scheme ON InstallmentPlan (InstallmentSchemeKey);
-CREATE INDEX IF NOT EXISTS IX_InstallmentPlanBillSchedule_Plan ON InstallmentPlanBillSchedule (InstallmentPlanKey);

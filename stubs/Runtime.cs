@@ -267,7 +267,7 @@ namespace Welririx.UI.Web
 				NavigationBar l_nbBar = l_oControl as NavigationBar;
 				if (l_oBindable != null)
 				{
-					p_sbScreen.AppendLine("  " + l_oControl.GetType().Name + " " + l_oControl.ID + " = \"" + l_oBindable.Text + "\""
+					p_sbScreen.AppendLine("  " + l_oControl.GetType().Name + " " + l_oControl.ID + " = \"" + System.Web.HttpUtility.HtmlDecode(l_oBindable.Text) + "\""
 						+ (l_oBindable.Enabled ? "" : " (disabled)") + (l_oBindable.ValidationMessage == null ? "" : " ! " + l_oBindable.ValidationMessage));
 				}
 				else if (l_nbBar != null)

@@ -288,7 +288,8 @@ namespace Welririx.Billing
 		{
 			object l_oMode = p_drPlan["gcMode"];
 
-			if (IsMode(l_oMode, "ADD"))
+			// A plan added and then updated before the scheme is saved has no key yet: it is inserted.
+			if (IsMode(l_oMode, "ADD") || (IsMode(l_oMode, "UPDATE") && Converter.CastToInt(p_drPlan["gcInstallmentPlanKey"]) == NullDefault.IntDefault))
 			{
 				InstallmentsDatabase.Execute(p_oConnection,
 											 "INSERT INTO InstallmentPlan (InstallmentSchemeKey, PlanCode, Description, BillingCycle, AccountClass) " +
