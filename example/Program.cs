@@ -4,7 +4,6 @@
 //   rule <RuleName> [nodeId] | set <controlId> <value> | grid add|update|delete <gridId> [key] col=value... |
 //   answer Yes|No|Cancel|OK | cancel | clear | quit
 using System;
-using System.Collections.Generic;
 using Welririx.UI.Web;
 
 namespace Welririx.Billing.Example
@@ -20,28 +19,9 @@ namespace Welririx.Billing.Example
 			string l_sLine;
 			while ((l_sLine = Console.ReadLine()) != null && l_sLine.Trim() != "quit")
 			{
-				string[] l_Words = l_sLine.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-				if (l_Words.Length == 0 || l_Words[0].StartsWith("#")) continue;
+				if (l_sLine.Trim().Length == 0 || l_sLine.Trim().StartsWith("#")) continue;
 				Console.WriteLine("> " + l_sLine.Trim());
-				switch (l_Words[0])
-				{
-					case "rule": l_oRuntime.Rule(l_Words[1], l_Words.Length > 2 ? l_Words[2] : null); break;
-					case "set": l_oRuntime.Set(l_Words[1], string.Join(" ", l_Words, 2, l_Words.Length - 2)); break;
-					case "grid":
-						Dictionary<string, string> l_Values = new Dictionary<string, string>();
-						string l_sKey = null;
-						for (int i = 3; i < l_Words.Length; i++)
-						{
-							int l_iAt = l_Words[i].IndexOf('=');
-							if (l_iAt < 0) l_sKey = l_Words[i]; else l_Values[l_Words[i].Substring(0, l_iAt)] = l_Words[i].Substring(l_iAt + 1);
-						}
-						l_oRuntime.EditGrid(l_Words[1], l_Words[2], l_sKey, l_Values);
-						break;
-					case "answer": l_oRuntime.Answer(l_Words[1]); break;
-					case "cancel": l_oRuntime.Cancel(); break;
-					case "clear": l_oRuntime.Clear(); break;
-					default: Console.WriteLine("unknown step: " + l_Words[0]); continue;
-				}
+				l_oRuntime.Do(l_sLine);
 				Console.Write(l_oRuntime.Describe());
 			}
 		}

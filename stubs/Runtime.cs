@@ -1,6 +1,6 @@
 // Stand-in of the maker's Welririx framework: the runtime that serves the applets' pages to one user, in memory.
-// The host program and the tests drive it: open an applet, run a rule, set a control, edit a grid row,
-// answer a message box, cancel a modal applet, and describe the screen.
+// The host program and the tests drive it (Open, then Do a line of the user at a time): run a rule, set a control,
+// edit a grid row, answer a message box, cancel a modal applet; Describe gives the screen.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -46,8 +46,35 @@ namespace Welririx.UI.Web
 			});
 		}
 
+		/// <summary>
+		/// Runs one line of the user: rule &lt;RuleName&gt; [nodeId] | set &lt;controlId&gt; &lt;value&gt; |
+		/// grid add|update|delete &lt;gridId&gt; [key] col=value... | answer Yes|No|Cancel|OK | cancel | clear
+		/// </summary>
+		public Result Do(string p_sLine)
+		{
+			string[] l_Words = p_sLine.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			switch (l_Words.Length == 0 ? "" : l_Words[0])
+			{
+				case "rule": return Rule(l_Words[1], l_Words.Length > 2 ? l_Words[2] : null);
+				case "set": return Set(l_Words[1], string.Join(" ", l_Words, 2, l_Words.Length - 2));
+				case "grid":
+					Dictionary<string, string> l_Values = new Dictionary<string, string>();
+					string l_sKey = null;
+					for (int i = 3; i < l_Words.Length; i++)
+					{
+						int l_iAt = l_Words[i].IndexOf('=');
+						if (l_iAt < 0) l_sKey = l_Words[i]; else l_Values[l_Words[i].Substring(0, l_iAt)] = l_Words[i].Substring(l_iAt + 1);
+					}
+					return EditGrid(l_Words[1], l_Words[2], l_sKey, l_Values);
+				case "answer": return Answer(l_Words[1]);
+				case "cancel": return Cancel();
+				case "clear": return Clear();
+				default: return LastResult = new Result(this, 0, ResultSeverity.Error, "Unknown step: " + p_sLine);
+			}
+		}
+
 		/// <summary>Sets the tree's action node (when given) and runs a public rule of the active applet.</summary>
-		public Result Rule(string p_sRuleName, string p_sNodeID)
+		private Result Rule(string p_sRuleName, string p_sNodeID)
 		{
 			return Step(() =>
 			{
@@ -63,7 +90,7 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>The user sets a control's value; a bound control writes it into its component's property.</summary>
-		public Result Set(string p_sControlID, string p_sValue)
+		private Result Set(string p_sControlID, string p_sValue)
 		{
 			return Step(() =>
 			{
@@ -86,7 +113,7 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>The user adds ("add"), updates or deletes a grid row; a grid with OnRowChangeRuleId runs that rule.</summary>
-		public Result EditGrid(string p_sAction, string p_sGridID, string p_sKey, IDictionary<string, string> p_Values)
+		private Result EditGrid(string p_sAction, string p_sGridID, string p_sKey, IDictionary<string, string> p_Values)
 		{
 			return Step(() =>
 			{
@@ -103,7 +130,7 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>The user answers the open message box ("Yes", "No", "Cancel", "OK").</summary>
-		public Result Answer(string p_sAnswer)
+		private Result Answer(string p_sAnswer)
 		{
 			CmdShowMessageBox l_oBox = MessageBox;
 			return Step(() =>
@@ -115,7 +142,7 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>The user cancels the active modal applet: its clear rule runs and it closes without calling back.</summary>
-		public Result Cancel()
+		private Result Cancel()
 		{
 			return Step(() =>
 			{
@@ -128,7 +155,7 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>The user clears the active applet.</summary>
-		public Result Clear()
+		private Result Clear()
 		{
 			return Step(() => ActiveApplet.DefaultClearRule());
 		}
