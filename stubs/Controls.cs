@@ -310,7 +310,8 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>Removes the children of a node.</summary>
 	public class CmdResetNode : Command
 	{
-		private readonly string m_sTreeID, m_sNodeID;
+		private readonly string m_sTreeID;
+		protected readonly string m_sNodeID;
 
 		public CmdResetNode(string p_sTreeID, string p_sNodeID)
 		{
@@ -321,29 +322,25 @@ namespace Welririx.UI.Web.Controls
 		internal override Result Apply(Page p_oPage)
 		{
 			Tree l_trTree = FindTree(p_oPage, m_sTreeID);
-			List<TreeNodeWeb> l_Children = l_trTree == null ? null : l_trTree.ChildrenOf(m_sNodeID);
-			if (l_Children != null) l_Children.Clear();
+			List<TreeNodeWeb> l_Nodes = l_trTree == null ? null : NodesToRemove(l_trTree);
+			if (l_Nodes != null) l_Nodes.Clear();
 			return Result.Success;
+		}
+
+		internal virtual List<TreeNodeWeb> NodesToRemove(Tree p_trTree)
+		{
+			return p_trTree.ChildrenOf(m_sNodeID);
 		}
 	}
 
 	/// <summary>Removes a node and its siblings.</summary>
-	public class CmdResetNodeAndSiblings : Command
+	public class CmdResetNodeAndSiblings : CmdResetNode
 	{
-		private readonly string m_sTreeID, m_sNodeID;
+		public CmdResetNodeAndSiblings(string p_sTreeID, string p_sNodeID) : base(p_sTreeID, p_sNodeID) { }
 
-		public CmdResetNodeAndSiblings(string p_sTreeID, string p_sNodeID)
+		internal override List<TreeNodeWeb> NodesToRemove(Tree p_trTree)
 		{
-			m_sTreeID = p_sTreeID;
-			m_sNodeID = p_sNodeID;
-		}
-
-		internal override Result Apply(Page p_oPage)
-		{
-			Tree l_trTree = FindTree(p_oPage, m_sTreeID);
-			List<TreeNodeWeb> l_Siblings = l_trTree == null ? null : l_trTree.SiblingsOf(l_trTree.Nodes, m_sNodeID);
-			if (l_Siblings != null) l_Siblings.Clear();
-			return Result.Success;
+			return p_trTree.SiblingsOf(p_trTree.Nodes, m_sNodeID);
 		}
 	}
 

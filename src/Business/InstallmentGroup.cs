@@ -2,7 +2,6 @@ namespace Welririx.Billing
 {
 	using System;
 	using System.Collections;
-	using System.Collections.Generic;
 	using System.Data;
 	using Welririx.Core;
 
@@ -255,28 +254,13 @@ namespace Welririx.Billing
 	/// <summary>
 	/// A list of installment groups, ordered by key.
 	/// </summary>
-	public class InstallmentGroupCollection : IInstallmentGroupCollection
+	public class InstallmentGroupCollection : InstallmentCollection, IInstallmentGroupCollection
 	{
-		#region Constants
-		private const long m_FAILEDLoad = 1L;
-		#endregion
-
-		#region Member Variables
-		private readonly List<IInstallmentGroup> m_Items = new List<IInstallmentGroup>();
-		#endregion
-
-		#region Properties
-		/// <summary>
-		/// Number of groups.
-		/// </summary>
-		public int Count { get { return m_Items.Count; } }
-		#endregion
-
 		#region Constructor
 		/// <summary>
 		/// Constructor
 		/// </summary>
-		public InstallmentGroupCollection()
+		public InstallmentGroupCollection() : base("Failed to load the installment groups.")
 		{
 		}
 		#endregion
@@ -314,47 +298,17 @@ namespace Welririx.Billing
 
 			return LoadWhere(" WHERE g.InstallmentGroupKey IN (" + string.Join(", ", l_sParameters) + ")", l_oKeys);
 		}
-
-		/// <summary>
-		/// Empties the list.
-		/// </summary>
-		public Result Clear()
-		{
-			m_Items.Clear();
-
-			return Result.Success;
-		}
-
-		/// <summary>
-		/// Enumerates the groups (IInstallmentGroup).
-		/// </summary>
-		public IEnumerator GetEnumerator()
-		{
-			return m_Items.GetEnumerator();
-		}
 		#endregion
 
 		#region Private Methods
 		private Result LoadWhere(string p_sWhere, params object[] p_oValues)
 		{
-			Result l_oResult = Result.Success;
-
-			m_Items.Clear();
-			try
+			return LoadRows(InstallmentGroup.m_SELECT + p_sWhere + " ORDER BY g.InstallmentGroupKey", l_drRow =>
 			{
-				foreach (DataRow l_drRow in InstallmentsDatabase.Select(InstallmentGroup.m_SELECT + p_sWhere + " ORDER BY g.InstallmentGroupKey", p_oValues).Rows)
-				{
-					InstallmentGroup l_oInstallmentGroup = new InstallmentGroup();
-					l_oInstallmentGroup.Fill(l_drRow);
-					m_Items.Add(l_oInstallmentGroup);
-				}
-			}
-			catch (Exception l_oException)
-			{
-				l_oResult += new Result(this, m_FAILEDLoad, ResultSeverity.Error, "Failed to load the installment groups.", l_oException);
-			}
-
-			return l_oResult;
+				InstallmentGroup l_oInstallmentGroup = new InstallmentGroup();
+				l_oInstallmentGroup.Fill(l_drRow);
+				return l_oInstallmentGroup;
+			}, p_oValues);
 		}
 		#endregion
 	}

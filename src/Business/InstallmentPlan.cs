@@ -1,8 +1,6 @@
 namespace Welririx.Billing
 {
 	using System;
-	using System.Collections;
-	using System.Collections.Generic;
 	using System.Data;
 	using Welririx.Core;
 
@@ -156,16 +154,8 @@ namespace Welririx.Billing
 	/// <summary>
 	/// A list of installment plans, ordered by key; each knows its scheme and the scheme its group.
 	/// </summary>
-	public class InstallmentPlanCollection : IInstallmentPlanCollection
+	public class InstallmentPlanCollection : InstallmentCollection, IInstallmentPlanCollection
 	{
-		#region Constants
-		private const long m_FAILEDLoad = 1L;
-		#endregion
-
-		#region Member Variables
-		private readonly List<IInstallmentPlan> m_Items = new List<IInstallmentPlan>();
-		#endregion
-
 		#region Properties
 		/// <summary>
 		/// Key of the scheme whose plans Load() loads (not a filter when not set).
@@ -176,18 +166,13 @@ namespace Welririx.Billing
 		/// Key of the plan that Load() and LoadByKey() load (not a filter of Load() when not set).
 		/// </summary>
 		public int InstallmentPlanKey { get; set; }
-
-		/// <summary>
-		/// Number of plans.
-		/// </summary>
-		public int Count { get { return m_Items.Count; } }
 		#endregion
 
 		#region Constructor
 		/// <summary>
 		/// Constructor
 		/// </summary>
-		public InstallmentPlanCollection()
+		public InstallmentPlanCollection() : base("Failed to load the installment plans.")
 		{
 		}
 		#endregion
@@ -225,47 +210,17 @@ namespace Welririx.Billing
 		{
 			return LoadWhere(" WHERE p.InstallmentSchemeKey <> @p0 AND UPPER(p.PlanCode) = UPPER(@p1)", p_iInstallmentSchemeKey, p_sPlanCode);
 		}
-
-		/// <summary>
-		/// Empties the list.
-		/// </summary>
-		public Result Clear()
-		{
-			m_Items.Clear();
-
-			return Result.Success;
-		}
-
-		/// <summary>
-		/// Enumerates the plans (IInstallmentPlan).
-		/// </summary>
-		public IEnumerator GetEnumerator()
-		{
-			return m_Items.GetEnumerator();
-		}
 		#endregion
 
 		#region Private Methods
 		private Result LoadWhere(string p_sWhere, params object[] p_oValues)
 		{
-			Result l_oResult = Result.Success;
-
-			m_Items.Clear();
-			try
+			return LoadRows(InstallmentPlan.m_SELECT + p_sWhere + " ORDER BY p.InstallmentPlanKey", l_drRow =>
 			{
-				foreach (DataRow l_drRow in InstallmentsDatabase.Select(InstallmentPlan.m_SELECT + p_sWhere + " ORDER BY p.InstallmentPlanKey", p_oValues).Rows)
-				{
-					InstallmentPlan l_oInstallmentPlan = new InstallmentPlan();
-					l_oInstallmentPlan.Fill(l_drRow);
-					m_Items.Add(l_oInstallmentPlan);
-				}
-			}
-			catch (Exception l_oException)
-			{
-				l_oResult += new Result(this, m_FAILEDLoad, ResultSeverity.Error, "Failed to load the installment plans.", l_oException);
-			}
-
-			return l_oResult;
+				InstallmentPlan l_oInstallmentPlan = new InstallmentPlan();
+				l_oInstallmentPlan.Fill(l_drRow);
+				return l_oInstallmentPlan;
+			}, p_oValues);
 		}
 		#endregion
 	}

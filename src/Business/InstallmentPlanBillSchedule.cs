@@ -1,7 +1,6 @@
 namespace Welririx.Billing
 {
 	using System;
-	using System.Collections;
 	using System.Collections.Generic;
 	using System.Data;
 	using Welririx.Core;
@@ -112,7 +111,7 @@ namespace Welririx.Billing
 	/// <summary>
 	/// The bill schedule (issue dates) of a plan.
 	/// </summary>
-	public class InstallmentPlanBillScheduleCollection : IInstallmentPlanBillScheduleCollection
+	public class InstallmentPlanBillScheduleCollection : InstallmentCollection, IInstallmentPlanBillScheduleCollection
 	{
 		#region Constants
 		private const long m_FAILEDLoad = 1L;
@@ -120,27 +119,18 @@ namespace Welririx.Billing
 		private const string m_INSTALLMENT = "I";
 		#endregion
 
-		#region Member Variables
-		private readonly List<IInstallmentPlanBillSchedule> m_Items = new List<IInstallmentPlanBillSchedule>();
-		#endregion
-
 		#region Properties
 		/// <summary>
 		/// Key of the plan whose schedule Load() loads (all issue dates when not set).
 		/// </summary>
 		public int InstallmentPlan { get; set; }
-
-		/// <summary>
-		/// Number of issue dates.
-		/// </summary>
-		public int Count { get { return m_Items.Count; } }
 		#endregion
 
 		#region Constructor
 		/// <summary>
 		/// Constructor
 		/// </summary>
-		public InstallmentPlanBillScheduleCollection()
+		public InstallmentPlanBillScheduleCollection() : base("Failed to load the bill schedule.")
 		{
 		}
 		#endregion
@@ -151,9 +141,7 @@ namespace Welririx.Billing
 		/// </summary>
 		public Result Load()
 		{
-			m_Items.Clear();
-
-			return Read(m_Items, " WHERE @p0 <= 0 OR InstallmentPlanKey = @p0 ORDER BY InstallmentPlanKey, BillSequence, InstallmentSequence", InstallmentPlan);
+			return Read(" WHERE @p0 <= 0 OR InstallmentPlanKey = @p0 ORDER BY InstallmentPlanKey, BillSequence, InstallmentSequence", InstallmentPlan);
 		}
 
 		/// <summary>
@@ -164,7 +152,7 @@ namespace Welririx.Billing
 		public Result GetBillsScheduleDataSet(int p_iInstallmentPlanKey, DateTime p_dStartDate, string p_sScheduleKeys, ref DataSet p_dsBillSchedule)
 		{
 			Result l_oResult = Result.Success;
-			List<IInstallmentPlanBillSchedule> l_IssueDates = new List<IInstallmentPlanBillSchedule>();
+			InstallmentPlanBillScheduleCollection l_oIssueDates = new InstallmentPlanBillScheduleCollection();
 			List<int> l_ExcludedKeys = new List<int>();
 
 			p_dsBillSchedule = new DataSet();
@@ -178,8 +166,8 @@ namespace Welririx.Billing
 					}
 				}
 
-				l_oResult += Read(l_IssueDates, " WHERE InstallmentPlanKey = @p0 AND IssueDate >= @p1 AND IssueDate < @p2 ORDER BY IssueDate, BillSequence, InstallmentSequence",
-								  p_iInstallmentPlanKey, InstallmentsDatabase.ToDateText(p_dStartDate), InstallmentsDatabase.ToDateText(p_dStartDate.AddYears(1)));
+				l_oResult += l_oIssueDates.Read(" WHERE InstallmentPlanKey = @p0 AND IssueDate >= @p1 AND IssueDate < @p2 ORDER BY IssueDate, BillSequence, InstallmentSequence",
+												p_iInstallmentPlanKey, InstallmentsDatabase.ToDateText(p_dStartDate), InstallmentsDatabase.ToDateText(p_dStartDate.AddYears(1)));
 
 				if (l_oResult.IsSuccess)
 				{
@@ -188,7 +176,7 @@ namespace Welririx.Billing
 					l_dtBillSchedule.Columns.Add("BillInstallment", typeof(string));
 					l_dtBillSchedule.Columns.Add("SEQUENCENO", typeof(int));
 
-					foreach (IInstallmentPlanBillSchedule l_oIssueDate in l_IssueDates)
+					foreach (IInstallmentPlanBillSchedule l_oIssueDate in l_oIssueDates)
 					{
 						if (!l_ExcludedKeys.Contains(l_oIssueDate.InstallmentPlanBillScheduleKey))
 						{
@@ -208,36 +196,17 @@ namespace Welririx.Billing
 
 			return l_oResult;
 		}
-
-		/// <summary>
-		/// Enumerates the issue dates (IInstallmentPlanBillSchedule).
-		/// </summary>
-		public IEnumerator GetEnumerator()
-		{
-			return m_Items.GetEnumerator();
-		}
 		#endregion
 
 		#region Private Methods
-		private Result Read(List<IInstallmentPlanBillSchedule> p_Items, string p_sWhere, params object[] p_oValues)
+		private Result Read(string p_sWhere, params object[] p_oValues)
 		{
-			Result l_oResult = Result.Success;
-
-			try
+			return LoadRows(InstallmentPlanBillSchedule.m_SELECT + p_sWhere, l_drRow =>
 			{
-				foreach (DataRow l_drRow in InstallmentsDatabase.Select(InstallmentPlanBillSchedule.m_SELECT + p_sWhere, p_oValues).Rows)
-				{
-					InstallmentPlanBillSchedule l_oIssueDate = new InstallmentPlanBillSchedule();
-					l_oIssueDate.Fill(l_drRow);
-					p_Items.Add(l_oIssueDate);
-				}
-			}
-			catch (Exception l_oException)
-			{
-				l_oResult += new Result(this, m_FAILEDLoad, ResultSeverity.Error, "Failed to load the bill schedule.", l_oException);
-			}
-
-			return l_oResult;
+				InstallmentPlanBillSchedule l_oIssueDate = new InstallmentPlanBillSchedule();
+				l_oIssueDate.Fill(l_drRow);
+				return l_oIssueDate;
+			}, p_oValues);
 		}
 		#endregion
 	}

@@ -1,8 +1,6 @@
 namespace Welririx.Billing
 {
 	using System;
-	using System.Collections;
-	using System.Collections.Generic;
 	using System.Data;
 	using Mono.Data.Sqlite;
 	using Welririx.Core;
@@ -323,15 +321,10 @@ namespace Welririx.Billing
 	/// <summary>
 	/// A list of installment schemes, ordered by key; each knows its group and its plans.
 	/// </summary>
-	public class InstallmentSchemeCollection : IInstallmentSchemeCollection
+	public class InstallmentSchemeCollection : InstallmentCollection, IInstallmentSchemeCollection
 	{
 		#region Constants
-		private const long m_FAILEDLoad = 1L;
 		private const long m_FAILEDSave = 2L;
-		#endregion
-
-		#region Member Variables
-		private readonly List<IInstallmentScheme> m_Items = new List<IInstallmentScheme>();
 		#endregion
 
 		#region Properties
@@ -339,18 +332,13 @@ namespace Welririx.Billing
 		/// Key of the group whose schemes Load() loads (all schemes when not set).
 		/// </summary>
 		public int InstallmentGroup { get; set; }
-
-		/// <summary>
-		/// Number of schemes.
-		/// </summary>
-		public int Count { get { return m_Items.Count; } }
 		#endregion
 
 		#region Constructor
 		/// <summary>
 		/// Constructor
 		/// </summary>
-		public InstallmentSchemeCollection()
+		public InstallmentSchemeCollection() : base("Failed to load the installment schemes.")
 		{
 		}
 		#endregion
@@ -425,37 +413,17 @@ namespace Welririx.Billing
 
 			return l_oResult;
 		}
-
-		/// <summary>
-		/// Enumerates the schemes (IInstallmentScheme).
-		/// </summary>
-		public IEnumerator GetEnumerator()
-		{
-			return m_Items.GetEnumerator();
-		}
 		#endregion
 
 		#region Private Methods
 		private Result LoadWhere(string p_sWhere, params object[] p_oValues)
 		{
-			Result l_oResult = Result.Success;
-
-			m_Items.Clear();
-			try
+			return LoadRows(InstallmentScheme.m_SELECT + p_sWhere + " ORDER BY s.InstallmentSchemeKey", l_drRow =>
 			{
-				foreach (DataRow l_drRow in InstallmentsDatabase.Select(InstallmentScheme.m_SELECT + p_sWhere + " ORDER BY s.InstallmentSchemeKey", p_oValues).Rows)
-				{
-					InstallmentScheme l_oInstallmentScheme = new InstallmentScheme();
-					l_oInstallmentScheme.Fill(l_drRow);
-					m_Items.Add(l_oInstallmentScheme);
-				}
-			}
-			catch (Exception l_oException)
-			{
-				l_oResult += new Result(this, m_FAILEDLoad, ResultSeverity.Error, "Failed to load the installment schemes.", l_oException);
-			}
-
-			return l_oResult;
+				InstallmentScheme l_oInstallmentScheme = new InstallmentScheme();
+				l_oInstallmentScheme.Fill(l_drRow);
+				return l_oInstallmentScheme;
+			}, p_oValues);
 		}
 
 		private static void SaveIssueDate(SqliteConnection p_oConnection, int p_iInstallmentPlanKey, int p_iBillSequence, int p_iInstallmentSequence,
