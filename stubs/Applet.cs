@@ -15,7 +15,7 @@ namespace Welririx.UI.Web
 	/// <summary>The components of an applet, by ID.</summary>
 	public class ComponentList
 	{
-		internal readonly Dictionary<string, object> Items = new Dictionary<string, object>();
+		private readonly Dictionary<string, object> Items = new Dictionary<string, object>();
 
 		public void Add(object p_oComponent, string p_sID) { Items[p_sID] = p_oComponent; }
 

@@ -110,7 +110,6 @@ namespace Welririx.UI.Web.Controls
 	public class GridColumn
 	{
 		public string ID;
-		public string HeaderText;
 		public DataType DataType = DataType.String;
 		public bool HideAlways;
 		public bool CanUpdate = true;
@@ -124,7 +123,6 @@ namespace Welririx.UI.Web.Controls
 		public GridColumn(string p_sID, string p_sHeaderText)
 		{
 			ID = p_sID;
-			HeaderText = p_sHeaderText;
 		}
 	}
 
