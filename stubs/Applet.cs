@@ -37,7 +37,7 @@ namespace Welririx.UI.Web
 		public string ActionNodeId { get; internal set; }
 	}
 
-	/// <summary>A grid's state after a user edit: its rows before the edit, and the edit.</summary>
+	/// <summary>A grid's state after a user edit: a view of the table the applet gave it, and the edit.</summary>
 	public class GridState
 	{
 		private readonly Grid m_gdGrid;
@@ -228,7 +228,7 @@ namespace Welririx.UI.Web
 		{
 			Control l_oControl = FindControl(p_sID);
 			if (l_oControl is Tree) return ((Tree)l_oControl).State;
-			if (l_oControl is Grid) return ((Grid)l_oControl).State ?? new GridState((Grid)l_oControl, new DataView(((Grid)l_oControl).Data.Copy()));
+			if (l_oControl is Grid) return ((Grid)l_oControl).State ?? new GridState((Grid)l_oControl, new DataView(((Grid)l_oControl).Given));
 			if (l_oControl is BindableControl) return ((BindableControl)l_oControl).Text;
 			return null;
 		}

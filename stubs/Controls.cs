@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Welririx.Core;
@@ -140,11 +141,13 @@ namespace Welririx.UI.Web.Controls
 		public int RefreshRate;
 		public string OnRowChangeRuleId;
 		public string KeyColumn;
-		internal DataTable Data = new DataTable();
+		/// <summary>Data: the rows the screen shows, the user's own copy; Given: the table the applet gave.</summary>
+		internal DataTable Data = new DataTable(), Given = new DataTable();
 		internal GridState State;
 
 		public Result AddData(DataTable p_dtData)
 		{
+			Given = p_dtData;
 			Data = p_dtData.Copy();
 			State = null;
 			return Result.Success;
@@ -166,12 +169,12 @@ namespace Welririx.UI.Web.Controls
 					return new Result(this, 0, ResultSeverity.Error, l_gcColumn.ID + " is required.");
 				}
 			}
-			GridState l_oState = new GridState(this, new DataView(Data.Copy()));
+			GridState l_oState = new GridState(this, new DataView(Given));
 			DataRow l_drRow = null;
 			if (p_sAction == "add")
 			{
 				int l_iNext = 1;
-				foreach (DataRow l_drOther in Data.Rows) l_iNext = Math.Max(l_iNext, Converter.CastToInt(l_drOther[KeyColumn]) + 1);
+				foreach (DataRow l_drOther in Data.Select().Concat(Given.Select())) l_iNext = Math.Max(l_iNext, Converter.CastToInt(l_drOther[KeyColumn]) + 1);
 				l_drRow = Data.NewRow();
 				l_drRow[KeyColumn] = l_iNext;
 			}

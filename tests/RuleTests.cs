@@ -139,6 +139,28 @@ namespace Welririx.Billing.Tests
 		}
 
 		[Fact]
+		public void PlansOfOneDialogAreCheckedAmongThemselves()
+		{
+			CreateGroup("BC", "BillingCycle");
+			CreateGroup("AC", "AccountClass");
+			Do("rule OnClickInstallmentScheme ROOTNODE.1", "set ebInstallmentScheme S1", "set ddlFrequency Quarterly", "set ebnoOfInstallment 2",
+				"grid add gdInstallmentPlans gcPlanCode=X9 gcBillingCycle=Z1", "rule OnClickADDInstallmentPlan",
+				"grid add gdInstallmentPlans gcPlanCode=X9 gcBillingCycle=Z2", "rule OnClickADDInstallmentPlan");
+			Assert.Contains("message box (OK): An installment plan with this name already exists.", Screen);
+			Assert.DoesNotContain("Z2", Screen);
+			Do("grid add gdInstallmentPlans gcPlanCode=P1 gcBillingCycle=A", "rule OnClickADDInstallmentPlan",
+				"grid add gdInstallmentPlans gcPlanCode=P2 gcBillingCycle=B", "rule OnClickADDInstallmentPlan",
+				"grid delete gdInstallmentPlans 3", "rule OnClickDeleteInstallmentPlan",
+				"grid add gdInstallmentPlans gcPlanCode=P3 gcBillingCycle=C", "rule OnClickADDInstallmentPlan",
+				"grid update gdInstallmentPlans 4 gcPlanDescription=Third", "rule OnClickUpdateInstallmentPlan", "rule OnSaveInstallmentScheme");
+			Assert.Equal(3, Count("SELECT COUNT(*) FROM InstallmentPlan"));
+			Assert.Equal(1, Count("SELECT COUNT(*) FROM InstallmentPlan WHERE PlanCode = 'P3' AND Description = 'Third'"));
+			Do("rule OnClickInstallmentScheme ROOTNODE.2", "grid add gdInstallmentPlans gcPlanCode=R2 gcAccountClass=COM", "rule OnClickADDInstallmentPlan",
+				"grid add gdInstallmentPlans gcPlanCode=R3 gcAccountClass=COM", "rule OnClickADDInstallmentPlan");
+			Assert.Contains("message box (OK): Another installment plan has the same billing cycle and account class.", Screen);
+		}
+
+		[Fact]
 		public void AllGroupSchemeTakesOnePlan()
 		{
 			CreateGroup("ALL", "All");

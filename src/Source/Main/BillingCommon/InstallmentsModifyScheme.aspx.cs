@@ -987,7 +987,7 @@ namespace Welririx.Billing
 			p_bValid = true ;
 			foreach(DataRow drNewInstallmentPlan in p_gsInstallmentPlan.Data.Table.Rows)
 			{
-				if(Converter.CastToString(drNewInstallmentPlan["gcMode"]).ToUpper().Equals("ADD"))
+				if(Converter.CastToString(drNewInstallmentPlan["gcMode"]).ToUpper().Equals("ADD") && Converter.CastToString(drNewInstallmentPlan["gcInstallmentPlanSearchKey"]).ToUpper() != (Converter.CastToString(p_drInstallmentPlan.Cells["gcInstallmentPlanSearchKey"].Value).ToUpper()))
 				{
 					if(Converter.CastToString(drNewInstallmentPlan["gcPlanCode"]).ToUpper().Equals(Converter.CastToString(p_drInstallmentPlan.Cells["gcPlanCode"].Value).ToUpper()))
 					{
