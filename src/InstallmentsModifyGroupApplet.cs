@@ -169,6 +169,7 @@ namespace Welririx.Billing
 								l_oResult += l_oInstallmentGroup.Update();
 								if ( l_oResult.IsSuccess && !l_bInvalid)
 								{
+									l_oResult += SetDefaultGroup( l_oInstallmentGroup );
 									l_oResult += base.CloseModalView( true, "Update" );
 								}
 							}
@@ -178,6 +179,7 @@ namespace Welririx.Billing
 							l_oResult += l_oInstallmentGroup.Add();
 							if ( l_oResult.IsSuccess && !l_bInvalid)
 							{
+								l_oResult += SetDefaultGroup( l_oInstallmentGroup );
 								l_oResult += base.CloseModalView( true, "Save" );
 							}
 						}
@@ -358,11 +360,6 @@ namespace Welririx.Billing
 							l_oResult += base.Page.AddCommand( new CmdSetFocus(m_INSTALLMENTGROUPLabel));
 						}
 					}
-				}
-
-				if ( l_oResult.IsSuccess && !p_InValid )
-				{
-					l_oResult += SetDefaultGroup( p_objInstallmentGroup );
 				}
 			}
 			return( l_oResult );

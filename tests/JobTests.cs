@@ -130,7 +130,9 @@ namespace Welririx.Billing.Tests
 			CreateGoldSetup();
 			Do("rule OnClickModifyInstallmentPlan ROOTNODE.1.1.2");
 			Assert.Contains("EditBox ebInstallmentScheme = \"Q4\" (disabled)", Screen);
-			Do("grid update gdInstallmentPlans 1 gcPlanCode=P2B gcBillingCycle=C", "rule OnClickUpdateInstallmentPlan", "rule OnSaveInstallmentScheme");
+			Do("grid update gdInstallmentPlans 1 gcPlanDescription=Renamed", "rule OnClickUpdateInstallmentPlan", "rule OnSaveInstallmentScheme");
+			Assert.Equal(1, Count("SELECT COUNT(*) FROM InstallmentPlan WHERE InstallmentPlanKey = 2 AND PlanCode = 'P2' AND Description = 'Renamed'"));
+			Do("rule OnClickModifyInstallmentPlan ROOTNODE.1.1.2", "grid update gdInstallmentPlans 1 gcPlanCode=P2B gcBillingCycle=C", "rule OnClickUpdateInstallmentPlan", "rule OnSaveInstallmentScheme");
 			Assert.Equal(1, Count("SELECT COUNT(*) FROM InstallmentPlan WHERE InstallmentPlanKey = 2 AND PlanCode = 'P2B' AND BillingCycle = 'C'"));
 			Assert.Equal(1, Count("SELECT COUNT(*) FROM InstallmentScheme"));
 		}

@@ -44,8 +44,9 @@ namespace Welririx.Billing.Tests
 			CreateGroup("SILVER", "Fee");
 			CreateScheme(2, "FEE1", "OneTime", 0);
 			CreateScheme(2, "FEE2", "OneTime", 0);
-			Do("rule OnClickEditInstallmentGroup ROOTNODE.2", "rule OnSaveInstallmentGroup");
+			Do("rule OnClickEditInstallmentGroup ROOTNODE.2", "set chk true", "rule OnSaveInstallmentGroup");
 			Assert.Contains("message box (Warning): A Fee installment group can have only one installment scheme.", Screen);
+			Assert.Equal(1, Count("SELECT COUNT(*) FROM InstallmentGroup WHERE DefaultGroupFlag = 1 AND GroupCode = 'GOLD'"));
 			Do("set ddlInstallmentPlanType All", "rule OnSaveInstallmentGroup");
 			Assert.Equal(1, Count("SELECT COUNT(*) FROM InstallmentGroup WHERE GroupCode = 'SILVER' AND GroupType = 2"));
 		}
@@ -75,7 +76,7 @@ namespace Welririx.Billing.Tests
 		#region Schemes and plans
 		[Theory]
 		[InlineData("Monthly", 12)]
-		[InlineData("OneTime", 0)]
+		[InlineData("OneTime", 12)]
 		[InlineData("Quarterly", 3)]
 		[InlineData("SemiAnnual", 5)]
 		[InlineData("Triannual", 4)]

@@ -571,6 +571,13 @@ namespace Welririx.Billing
 								
 								_result += _objInstallmentSchemes.Load();
 							}
+							else
+							{
+								_result += new Result(	this,
+														ResultCodesApplet.NULLComponent,
+														ResultSeverity.Critical,
+														"Null Installment Scheme collection in OnClickInstallmentScheme().");
+							}
 							
 							if (_result.IsSuccess && _objInstallmentSchemes.Count > 0)
 							{
@@ -1563,7 +1570,7 @@ namespace Welririx.Billing
 											Strings.LoadLocalString("ManageInstallmentsApplet_LoadSearchInstallmentTreeNullPlanCollection"));
 				}
 				
-				if (_objInstallmentPlans.Count > 0)
+				if (_result.IsSuccess && _objInstallmentPlans.Count > 0)
 				{
 					foreach (IInstallmentPlan _objInstallmentPlan in _objInstallmentPlans)
 					{
@@ -1603,7 +1610,7 @@ namespace Welririx.Billing
 												Strings.LoadLocalString("ManageInstallmentsApplet_LoadSearchInstallmentTreeNullSchemeCollection"));
 					}
 					
-					if (_objInstallmentSchemes.Count > 0)
+					if (_result.IsSuccess && _objInstallmentSchemes.Count > 0)
 					{
 						foreach (IInstallmentScheme _objInstallmentScheme in _objInstallmentSchemes)
 						{
@@ -1669,7 +1676,7 @@ namespace Welririx.Billing
 											Strings.LoadLocalString("ManageInstallmentsApplet_LoadSearchInstallmentTreeNullGroupCollection"));
 				}
 				
-				if (!_bInstallmentSetupRendered)
+				if (!_bInstallmentSetupRendered && _objInstallmentGroups != null)
 				{
 					_result += _objInstallmentGroups.Clear();
 					

@@ -833,7 +833,7 @@ namespace Welririx.Billing
 					}
 					break;
 				case FixedChargesFrequency.OneTime:
-					if(p_iNoOfInstallment < 1)
+					if(p_iNoOfInstallment < 13)
 					{
 						p_bValid = true ;
 					}
@@ -1120,7 +1120,7 @@ namespace Welririx.Billing
 					if(oInstallmentPlan != null)
 					{
 						DataTable dtInstallmentPlan = (DataTable) oInstallmentPlan ;
-						if(dtInstallmentPlan.Rows.Count > 0)
+						if(dtInstallmentPlan.Select("gcMode <> 'Delete'").Length > 0)
 						{
 							bValid = false;
 							result += DisplayMessage(m_UNACCEPTABLEGROUPTYPE);

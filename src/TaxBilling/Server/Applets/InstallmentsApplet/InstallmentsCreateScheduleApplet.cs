@@ -332,7 +332,7 @@ namespace Welririx.Billing
                     if (result.IsSuccess)
                     {
                         result += l_icPlanBillSchedule.GetBillsScheduleDataSet(Converter.CastToInt(l_gsInstallments.UpdatedRows[0].Cells["gcPlanKey"].Value), l_dStartDate, l_sSchedulekey, ref l_dsBillSchedule);
-                        if (l_dsBillSchedule.Tables.Count > 0 && l_dsBillSchedule.Tables[0].Rows.Count > 0)
+                        if (result.IsSuccess && l_dsBillSchedule.Tables.Count > 0 && l_dsBillSchedule.Tables[0].Rows.Count > 0)
                         {
                             result += DisplayMessage(m_INVALIDSCHEDULE);
                             l_bScheduleError = true;
