@@ -53,7 +53,7 @@ namespace Welririx.Billing
             }
             else
             {
-                result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_FillInstallmentScheduleNullCollection"));
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_FillInstallmentScheduleNullCollection"));
             }
 
             return result;

@@ -255,7 +255,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        result += new Result(this, (long)ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_InitialLoadObjNotFound"));
+                        result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_InitialLoadObjNotFound"));
                     }
 
                     if (result.IsSuccess)
@@ -271,7 +271,7 @@ namespace Welririx.Billing
             }
             else
             {
-                result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_InitialLoadNullObj"));
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_InitialLoadNullObj"));
             }
 
             DataTable l_dtInst = new DataTable();
@@ -341,7 +341,7 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_OnClickChangeScheduleNullSchedule"));
+                    result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_OnClickChangeScheduleNullSchedule"));
                 }
 
                 if (result.IsSuccess)
@@ -367,7 +367,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_OnClickChangeScheduleNullDataTable"));
+                        result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_OnClickChangeScheduleNullDataTable"));
                     }
                 }
 
@@ -401,7 +401,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        result += new Result(this, (long)ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_OnClickScheduleLoadObjNotFound"));
+                        result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_OnClickScheduleLoadObjNotFound"));
                     }
 
                     if (result.IsSuccess)
@@ -416,7 +416,7 @@ namespace Welririx.Billing
             }
             else
             {
-                result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_OnClickScheduleLoadNullObj"));
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_OnClickScheduleLoadNullObj"));
             }
 
             if (result.IsSuccess)
@@ -464,7 +464,7 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_OnSaveInstallmentScheduleNullObj"));
+                    result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_OnSaveInstallmentScheduleNullObj"));
                 }
             }
             return result;
@@ -563,7 +563,7 @@ namespace Welririx.Billing
             }
             catch
             {
-                result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentDataColumnsFailOperation"));
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentDataColumnsFailOperation"));
             }
             return result;
         }
@@ -608,13 +608,13 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    result += new Result(this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleFailLoadObj"));
+                    result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleFailLoadObj"));
                 }
 
             }
             else
             {
-                result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleNullObj"));
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleNullObj"));
             }
             return (result);
         }
@@ -653,12 +653,12 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    result += new Result(this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleFaillLoadObj"));
+                    result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleFaillLoadObj"));
                 }
             }
             else
             {
-                result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleNullScheme"));
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleNullScheme"));
             }
             return (result);
         }
@@ -702,12 +702,12 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    result += new Result(this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleFailedLoadPlanObj"));
+                    result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleFailedLoadPlanObj"));
                 }
             }
             else
             {
-                result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentSchedulePlanNullObj"));
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentSchedulePlanNullObj"));
             }
             return (result);
         }
@@ -801,7 +801,7 @@ namespace Welririx.Billing
             }
             catch
             {
-                result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentSchemeDataColumnsFailOperation"));
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentSchemeDataColumnsFailOperation"));
             }
             return result;
         }
@@ -834,7 +834,7 @@ namespace Welririx.Billing
             }
             catch
             {
-                result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentSchemeDataColumnsFailOperation"));
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentSchemeDataColumnsFailOperation"));
             }
             return result;
         }
@@ -876,12 +876,12 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    result += new Result(this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleFailedtoLoadGroupObj"));
+                    result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleFailedtoLoadGroupObj"));
                 }
             }
             else
             {
-                result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleNullGroupObj"));
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleNullGroupObj"));
             }
             return result;
         }
@@ -916,12 +916,12 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    result += new Result(this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleFailedtoLoadSchemeObj"));
+                    result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleFailedtoLoadSchemeObj"));
                 }
             }
             else
             {
-                result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleNullSchemeObj"));
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleNullSchemeObj"));
             }
             return result;
         }
@@ -964,12 +964,12 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    result += new Result(this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleFailedtoLoadPlanObj"));
+                    result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleFailedtoLoadPlanObj"));
                 }
             }
             else
             {
-                result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleFailedLoadPlanObj"));
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_CreateInstallmentScheduleFailedLoadPlanObj"));
             }
 
             return result;
@@ -1055,7 +1055,7 @@ namespace Welririx.Billing
                 l_gcColumn.ConvertNullRecs = true;
                 l_grPlanGrid.Columns.Add(l_gcColumn);
                 l_gcColumn.Required = true;
-                l_gcColumn = null; l_gcColumn = new GridColumn("gcBillIssuedateKey" + i, "Bill" + i);
+                l_gcColumn = new GridColumn("gcBillIssuedateKey" + i, "Bill" + i);
                 l_gcColumn.DataType = DataType.Integer;
                 l_gcColumn.HideAlways = true;
                 l_gcColumn.ConvertNullRecs = true;
@@ -1258,7 +1258,7 @@ namespace Welririx.Billing
             }
             else
             {
-                result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_FillInstallmentScheduleNullCollection"));
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_FillInstallmentScheduleNullCollection"));
             }
 
             return result;
@@ -1492,7 +1492,7 @@ namespace Welririx.Billing
             }
             catch (System.Exception l_exception)
             {
-                result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_FillLineItemFailedtoLoadObj"), l_exception);
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_FillLineItemFailedtoLoadObj"), l_exception);
             }
 
             return result;
@@ -1537,7 +1537,7 @@ namespace Welririx.Billing
             }
             catch (System.Exception l_exception)
             {
-                result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_FillLineItemFailedtoLoadObj"), l_exception);
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_FillLineItemFailedtoLoadObj"), l_exception);
             }
 
             return result;
@@ -1584,7 +1584,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_RenderSchemeDataGridsNullObj"));
+                        result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("InstallmentsCreateScheduleApplet_RenderSchemeDataGridsNullObj"));
                     }
                 }
             }

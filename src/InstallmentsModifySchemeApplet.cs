@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using System.Data;
 using Welririx.Core;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
@@ -39,9 +38,9 @@ namespace Welririx.Billing
 
 		public struct ResultCodesApplet
 		{
-			public static long NULLComponent = (long) (0L);
-			public static long NOTFOUNDCcontrol = (long) (1L);
-			public static long FAILEDLoad = (long) (2L);
+			public static long NULLComponent = 0L;
+			public static long NOTFOUNDCcontrol = 1L;
+			public static long FAILEDLoad = 2L;
 		};
 
 		#region MessageIDs
@@ -949,7 +948,7 @@ namespace Welririx.Billing
 									{
 										if(objInstallmentPlan.InstallmentPlanKey != Converter.CastToInt(oInstallmentPlanKey))
 										{
-											if(objInstallmentPlan.PlanCode.ToUpper().ToString().Equals(Converter.CastToString(p_drInstallmentPlan.Cells["gcPlanCode"].Value).ToUpper()))
+											if(objInstallmentPlan.PlanCode.ToUpper().Equals(Converter.CastToString(p_drInstallmentPlan.Cells["gcPlanCode"].Value).ToUpper()))
 											{
 												p_bValid = false ;
 												result += DisplayMessage(m_UNACCEPTABLEPLAN);

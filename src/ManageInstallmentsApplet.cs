@@ -198,7 +198,7 @@ namespace Welririx.Billing
 			{
 				IInstallmentGroupCollection		_objInstallmentGroups	= NewComponent(m_INSTALLMENTGROUPSMoniker, CurrentUser) as IInstallmentGroupCollection;
 
-				_result += Page.AddCommand(new CmdResetNodeAndSiblings(m_INSTALLMENTSETUPTree, Converter.CastToString(m_ROOTNODE)));
+				_result += Page.AddCommand(new CmdResetNodeAndSiblings(m_INSTALLMENTSETUPTree, m_ROOTNODE));
 
 				_result += _objInstallmentGroups.Load();
 
@@ -309,7 +309,7 @@ namespace Welririx.Billing
 							// Refresh the installmentsetup treeview node.
 							IInstallmentGroupCollection	_objInstallmentGroups	= NewComponent(m_INSTALLMENTGROUPSMoniker, CurrentUser) as IInstallmentGroupCollection;
 							
-							_result += Page.AddCommand(new CmdResetNodeAndSiblings(m_INSTALLMENTSETUPTree, Converter.CastToString(m_ROOTNODE)));
+							_result += Page.AddCommand(new CmdResetNodeAndSiblings(m_INSTALLMENTSETUPTree, m_ROOTNODE));
 
 							_result += _objInstallmentGroups.Load();
 
@@ -1552,7 +1552,7 @@ namespace Welririx.Billing
 			ArrayList	_arrMatchedInstallmentSchemes	= new ArrayList();
 			bool		_bInstallmentSetupRendered		= NullDefault.BoolDefault;
 			
-			_result += Page.AddCommand(new CmdResetNodeAndSiblings(m_INSTALLMENTSETUPTree, Converter.CastToString(m_ROOTNODE)));
+			_result += Page.AddCommand(new CmdResetNodeAndSiblings(m_INSTALLMENTSETUPTree, m_ROOTNODE));
 
 			if (_result.IsSuccess)
 			{
