@@ -101,7 +101,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-				l_oResult += new Result ( this, 0, ResultSeverity.Error, "NULL Installment Group component in InitView()." );
+				l_oResult += new Result ( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "NULL Installment Group component in InitView()." );
 			}
 
 			return l_oResult;
@@ -131,7 +131,7 @@ namespace Welririx.Billing
 				}
 				else
 				{
-					l_oResult += new Result ( this, 0, ResultSeverity.Error, "NULL Installment Group component in InitialLoad()." );
+					l_oResult += new Result ( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "NULL Installment Group component in InitialLoad()." );
 				}
 				return(l_oResult);
 			}
@@ -187,7 +187,7 @@ namespace Welririx.Billing
 				}
 				else
 				{
-					l_oResult += new Result ( this, 0, ResultSeverity.Error, "Null Installment Group object in OnSaveInstallmentGroup()." );
+					l_oResult += new Result ( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null Installment Group object in OnSaveInstallmentGroup()." );
 				}
 			}
 			return(l_oResult);
@@ -206,7 +206,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-				l_oResult += new Result ( this, 0, ResultSeverity.Error, "Installment Group component is null in DefaultClearRule." );
+				l_oResult += new Result ( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Installment Group component is null in DefaultClearRule." );
 			}
 			return(l_oResult);
 		}
@@ -249,7 +249,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-				l_oResult += new Result ( this, 0, ResultSeverity.Error, "Null Installment Group in DisplayDefaultGroup()." );
+				l_oResult += new Result ( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null Installment Group in DisplayDefaultGroup()." );
 			}
 
 			return (l_oResult);
@@ -316,7 +316,7 @@ namespace Welririx.Billing
 				}
 				else
 				{
-					l_oResult += new Result ( this, 0, ResultSeverity.Error, "Null Installment Groups in SetDefaultGroup()." );
+					l_oResult += new Result ( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null Installment Groups in SetDefaultGroup()." );
 				}
 			}
 			return( l_oResult );
@@ -385,7 +385,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-				l_oResult += new Result ( this, 0, ResultSeverity.Error, "Null Installment Schemes in ValidateInstallmentScheme()." );
+				l_oResult += new Result ( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null Installment Schemes in ValidateInstallmentScheme()." );
 			}
 
 			return( l_oResult );
@@ -421,7 +421,7 @@ namespace Welririx.Billing
 				}
 				else
 				{
-					l_oResult += new Result ( this, 0, ResultSeverity.Error, "Null Installment Scheme Collection in ValidateInstallmentGroupType()." );
+					l_oResult += new Result ( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null Installment Scheme Collection in ValidateInstallmentGroupType()." );
 				}
 			}
 			if ( l_bPlanExists )
