@@ -478,19 +478,19 @@ namespace Welririx.Billing
         /// Create the Text Template of the Scheme
         /// </summary>
         /// <param name="p_objDynamicGui">Dynamic GUI builder of the group area.</param>
-        /// <param name="p_sTextTemplatetId">Id of the text template.</param>
+        /// <param name="p_sTextTemplateId">Id of the text template.</param>
         /// <param name="p_sLabelId1">Id of the first label.</param>
         /// <param name="p_sLabelText1">Text of the first label.</param>
         /// <param name="p_sLabelId2">Id of the second label.</param>
         /// <param name="p_sLabelText2">Text of the second label.</param>
         /// <param name="p_sGroupAreaId">Id of the group area set back as parent.</param>
         /// <param name="p_bNextLine">Not used.</param>
-        private Result AddSchemeTextTemplate(DynamicGUI p_objDynamicGui, string p_sTextTemplatetId, string p_sLabelId1, string p_sLabelText1, string p_sLabelId2, string p_sLabelText2, string p_sGroupAreaId, bool p_bNextLine)
+        private Result AddSchemeTextTemplate(DynamicGUI p_objDynamicGui, string p_sTextTemplateId, string p_sLabelId1, string p_sLabelText1, string p_sLabelId2, string p_sLabelText2, string p_sGroupAreaId, bool p_bNextLine)
         {
             Result result = Result.Success;
 
-            result += p_objDynamicGui.AddTextTemplate(p_sTextTemplatetId, "{0}{1}", 600, false);
-            p_objDynamicGui.SetParent(p_sTextTemplatetId);
+            result += p_objDynamicGui.AddTextTemplate(p_sTextTemplateId, "{0}{1}", 600, false);
+            p_objDynamicGui.SetParent(p_sTextTemplateId);
             result += p_objDynamicGui.AddLabel(p_sLabelId1, p_sLabelText1, NullDefault.StringDefault, false);
             result += p_objDynamicGui.AddLabel(p_sLabelId2, "&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;" + p_sLabelText2, NullDefault.StringDefault, true);
             p_objDynamicGui.SetParent(p_sGroupAreaId);
@@ -811,8 +811,8 @@ namespace Welririx.Billing
         /// Creates the scheme and plan columns and one column for each of the twelve months of the view schedule.
         /// </summary>
         /// <param name="p_dtViewInstallmentScheme">Datatable of the view schedule.</param>
-        /// <param name="p_dtmonthlyScheduleStartDate">Start date of the monthly schedule.</param>
-        private Result CreateInstallmentSchemeViewDataColumns(System.Data.DataTable p_dtViewInstallmentScheme, DateTime p_dtmonthlyScheduleStartDate)
+        /// <param name="p_dMonthlyScheduleStartDate">Start date of the monthly schedule.</param>
+        private Result CreateInstallmentSchemeViewDataColumns(System.Data.DataTable p_dtViewInstallmentScheme, DateTime p_dMonthlyScheduleStartDate)
         {
             Result result = Result.Success;
             try
@@ -825,8 +825,8 @@ namespace Welririx.Billing
                 p_dtViewInstallmentScheme.Columns.Add(new DataColumn("gcPlanKey", typeof(int)));
                 for (int i = 1; i <= 12; i++)
                 {
-                    p_dtViewInstallmentScheme.Columns.Add(new DataColumn("gsMonth" + p_dtmonthlyScheduleStartDate.Month, typeof(string)));
-                    p_dtmonthlyScheduleStartDate = p_dtmonthlyScheduleStartDate.AddMonths(1);
+                    p_dtViewInstallmentScheme.Columns.Add(new DataColumn("gsMonth" + p_dMonthlyScheduleStartDate.Month, typeof(string)));
+                    p_dMonthlyScheduleStartDate = p_dMonthlyScheduleStartDate.AddMonths(1);
                 }
 
                 p_dtViewInstallmentScheme.AcceptChanges();
@@ -1087,10 +1087,10 @@ namespace Welririx.Billing
             }
             if (result.IsSuccess)
             {
-                GroupArea l_gaSplitsArea = FindControl(m_INSTALLMENTSETUPGroupArea) as GroupArea;
-                if (l_gaSplitsArea != null)
+                GroupArea l_gaInstallmentSetup = FindControl(m_INSTALLMENTSETUPGroupArea) as GroupArea;
+                if (l_gaInstallmentSetup != null)
                 {
-                    l_gaSplitsArea.PositionedControls.AddAtPosition(l_grPlanGrid, 1, p_iPositionRow);
+                    l_gaInstallmentSetup.PositionedControls.AddAtPosition(l_grPlanGrid, 1, p_iPositionRow);
                 }
             }
             DataTable l_dtTempSchemeDataTable = new DataTable();
@@ -1124,10 +1124,10 @@ namespace Welririx.Billing
 
             if (result.IsSuccess)
             {
-                GroupArea l_gaSplitsArea = FindControl(m_INSTALLMENTSETUPGroupArea) as GroupArea;
-                if (l_gaSplitsArea != null)
+                GroupArea l_gaInstallmentSetup = FindControl(m_INSTALLMENTSETUPGroupArea) as GroupArea;
+                if (l_gaInstallmentSetup != null)
                 {
-                    l_gaSplitsArea.PositionedControls.AddAtPosition(l_grPlanGrid, 1, p_iPositionRow);
+                    l_gaInstallmentSetup.PositionedControls.AddAtPosition(l_grPlanGrid, 1, p_iPositionRow);
                 }
             }
 
@@ -1159,15 +1159,15 @@ namespace Welririx.Billing
             l_gcColumn.Width = 50;
             l_grPlanGrid.Columns.Add(l_gcColumn);
 
-            DateTime p_dtmonthlyScheduleStartDate = p_dMonthlyScheduleStartDate;
+            DateTime l_dMonthlyScheduleStartDate = p_dMonthlyScheduleStartDate;
             for (int i = 1; i <= 12; i++)
             {
-                l_gcColumn = new GridColumn("gsMonth" + p_dtmonthlyScheduleStartDate.Month, p_dtmonthlyScheduleStartDate.ToString("MMM"));
+                l_gcColumn = new GridColumn("gsMonth" + l_dMonthlyScheduleStartDate.Month, l_dMonthlyScheduleStartDate.ToString("MMM"));
                 l_gcColumn.DataType = DataType.String;
                 l_gcColumn.HideAlways = false;
                 l_gcColumn.ConvertNullRecs = true;
                 l_gcColumn.Width = 40;
-                p_dtmonthlyScheduleStartDate = p_dtmonthlyScheduleStartDate.AddMonths(1);
+                l_dMonthlyScheduleStartDate = l_dMonthlyScheduleStartDate.AddMonths(1);
                 l_grPlanGrid.Columns.Add(l_gcColumn);
             }
 
@@ -1278,36 +1278,36 @@ namespace Welririx.Billing
             result += CreateInstallmentSchemeDataColumns(p_dtTempSchemeDataTable, Converter.CastToInt(p_drInstallmentSchemes[0]["gcNoOfBills"]), Converter.CastToInt(p_drInstallmentSchemes[0]["gcNoOfInstallments"]));
             if (result.IsSuccess)
             {
-                foreach (DataRow p_drInstallmentScheme in p_drInstallmentSchemes)
+                foreach (DataRow l_drInstallmentScheme in p_drInstallmentSchemes)
                 {
                     System.Data.DataRow l_drTempRecord = p_dtTempSchemeDataTable.NewRow();
 
-                    l_drTempRecord["gcInstallmentScheduleSearchKey"] = p_drInstallmentScheme["gcInstallmentScheduleSearchKey"];
-                    l_drTempRecord["gcSchemeCode"] = p_drInstallmentScheme["gcSchemeCode"];
-                    l_drTempRecord["gcPlanCode"] = p_drInstallmentScheme["gcPlanCode"];
-                    l_drTempRecord["gcBillingCycle"] = p_drInstallmentScheme["gcBillingCycle"];
-                    l_drTempRecord["gcAccountClass"] = p_drInstallmentScheme["gcAccountClass"];
-                    l_drTempRecord["gcPlanKey"] = p_drInstallmentScheme["gcPlanKey"];
-                    l_drTempRecord["gcSchemekey"] = p_drInstallmentScheme["gcSchemekey"];
-                    l_drTempRecord["gcNoOfInstallments"] = p_drInstallmentScheme["gcNoOfInstallments"];
-                    l_drTempRecord["gcNoOfBills"] = p_drInstallmentScheme["gcNoOfBills"];
+                    l_drTempRecord["gcInstallmentScheduleSearchKey"] = l_drInstallmentScheme["gcInstallmentScheduleSearchKey"];
+                    l_drTempRecord["gcSchemeCode"] = l_drInstallmentScheme["gcSchemeCode"];
+                    l_drTempRecord["gcPlanCode"] = l_drInstallmentScheme["gcPlanCode"];
+                    l_drTempRecord["gcBillingCycle"] = l_drInstallmentScheme["gcBillingCycle"];
+                    l_drTempRecord["gcAccountClass"] = l_drInstallmentScheme["gcAccountClass"];
+                    l_drTempRecord["gcPlanKey"] = l_drInstallmentScheme["gcPlanKey"];
+                    l_drTempRecord["gcSchemeKey"] = l_drInstallmentScheme["gcSchemeKey"];
+                    l_drTempRecord["gcNoOfInstallments"] = l_drInstallmentScheme["gcNoOfInstallments"];
+                    l_drTempRecord["gcNoOfBills"] = l_drInstallmentScheme["gcNoOfBills"];
 
-                    for (int i = 1; i <= Converter.CastToInt(p_drInstallmentScheme["gcNoOfBills"]); i++)
+                    for (int i = 1; i <= Converter.CastToInt(l_drInstallmentScheme["gcNoOfBills"]); i++)
                     {
                         if (i == 1)
                         {
-                            l_drTempRecord["gcBill" + i] = p_drInstallmentScheme["gcBill" + i];
+                            l_drTempRecord["gcBill" + i] = l_drInstallmentScheme["gcBill" + i];
                         }
                         else
                         {
-                            l_drTempRecord["gcBill" + i] = p_drInstallmentScheme["gcBill" + i];
+                            l_drTempRecord["gcBill" + i] = l_drInstallmentScheme["gcBill" + i];
                         }
 
-                        l_drTempRecord["gcBillIssuedateKey" + i] = p_drInstallmentScheme["gcBillIssuedateKey" + i];
-                        for (int j = 1; j <= Converter.CastToInt(p_drInstallmentScheme["gcNoOfInstallments"]); j++)
+                        l_drTempRecord["gcBillIssuedateKey" + i] = l_drInstallmentScheme["gcBillIssuedateKey" + i];
+                        for (int j = 1; j <= Converter.CastToInt(l_drInstallmentScheme["gcNoOfInstallments"]); j++)
                         {
-                            l_drTempRecord["gcInstallment" + i + j] = p_drInstallmentScheme["gcInstallment" + i + j];
-                            l_drTempRecord["gcInstallmentIssuedateKey" + i + j] = p_drInstallmentScheme["gcInstallmentIssuedateKey" + i + j];
+                            l_drTempRecord["gcInstallment" + i + j] = l_drInstallmentScheme["gcInstallment" + i + j];
+                            l_drTempRecord["gcInstallmentIssuedateKey" + i + j] = l_drInstallmentScheme["gcInstallmentIssuedateKey" + i + j];
                         }
                     }
                     p_dtTempSchemeDataTable.Rows.Add(l_drTempRecord);
@@ -1332,19 +1332,19 @@ namespace Welririx.Billing
             result += CreateInstallmentSchemeViewDataColumns(p_dtTempSchemeDataTable, p_dMonthlyScheduleStartDate);
             if (result.IsSuccess)
             {
-                foreach (DataRow p_drInstallmentScheme in p_drInstallmentSchemes)
+                foreach (DataRow l_drInstallmentScheme in p_drInstallmentSchemes)
                 {
                     System.Data.DataRow l_drTempRecord = p_dtTempSchemeDataTable.NewRow();
 
-                    l_drTempRecord["gcSchemeCode"] = p_drInstallmentScheme["gcSchemeCode"];
-                    l_drTempRecord["gcPlanCode"] = p_drInstallmentScheme["gcPlanCode"];
-                    l_drTempRecord["gcBillingCycle"] = p_drInstallmentScheme["gcBillingCycle"];
-                    l_drTempRecord["gcAccountClass"] = p_drInstallmentScheme["gcAccountClass"];
-                    l_drTempRecord["gcPlanKey"] = p_drInstallmentScheme["gcPlanKey"];
+                    l_drTempRecord["gcSchemeCode"] = l_drInstallmentScheme["gcSchemeCode"];
+                    l_drTempRecord["gcPlanCode"] = l_drInstallmentScheme["gcPlanCode"];
+                    l_drTempRecord["gcBillingCycle"] = l_drInstallmentScheme["gcBillingCycle"];
+                    l_drTempRecord["gcAccountClass"] = l_drInstallmentScheme["gcAccountClass"];
+                    l_drTempRecord["gcPlanKey"] = l_drInstallmentScheme["gcPlanKey"];
 
                     for (Int16 j = 1; j <= 12; j++)
                     {
-                        l_drTempRecord["gsMonth" + p_dMonthlyScheduleStartDate.Month] = p_drInstallmentScheme["gsMonth" + p_dMonthlyScheduleStartDate.Month];
+                        l_drTempRecord["gsMonth" + p_dMonthlyScheduleStartDate.Month] = l_drInstallmentScheme["gsMonth" + p_dMonthlyScheduleStartDate.Month];
                         p_dMonthlyScheduleStartDate = p_dMonthlyScheduleStartDate.AddMonths(1);
                     }
                     p_dtTempSchemeDataTable.Rows.Add(l_drTempRecord);
@@ -1457,8 +1457,8 @@ namespace Welririx.Billing
         /// </summary>
         /// <param name="p_objInstallmentPlans">List of InstallmentPlan objects,for eg:if there is an 
         /// InstallmentScheme with three plans,this collection consists of three plans.</param>
-        /// <param name="p_dtInstallmentScheule">DataTable where the installment schedule dates are added.</param>
-        private Result LoadScheduleInstallmentDataTable(IInstallmentPlanCollection p_objInstallmentPlans, System.Data.DataTable p_dtInstallmentScheule)
+        /// <param name="p_dtInstallmentSchedule">DataTable where the installment schedule dates are added.</param>
+        private Result LoadScheduleInstallmentDataTable(IInstallmentPlanCollection p_objInstallmentPlans, System.Data.DataTable p_dtInstallmentSchedule)
         {
             Result result = Result.Success;
             System.Data.DataRow l_drInstallmentSchedule = null;
@@ -1469,7 +1469,7 @@ namespace Welririx.Billing
 
                 foreach (IInstallmentPlan l_objInstallmentPlan in p_objInstallmentPlans)
                 {
-                    l_drInstallmentSchedule = p_dtInstallmentScheule.NewRow();
+                    l_drInstallmentSchedule = p_dtInstallmentSchedule.NewRow();
 
                     l_drInstallmentSchedule["gcSchemeKey"] = l_objInstallmentPlan.InstallmentScheme.InstallmentSchemeKey;
                     l_drInstallmentSchedule["gcSchemeCode"] = l_objInstallmentPlan.InstallmentScheme.Description;
@@ -1484,8 +1484,8 @@ namespace Welririx.Billing
                     {
                         l_drInstallmentSchedule["gcNoOfBills"] = l_iNoOfBills;
                         result += FillInstallmentSchedule(l_objInstallmentPlan.InstallmentPlanKey, l_drInstallmentSchedule);
-                        p_dtInstallmentScheule.Rows.Add(l_drInstallmentSchedule);
-                        p_dtInstallmentScheule.AcceptChanges();
+                        p_dtInstallmentSchedule.Rows.Add(l_drInstallmentSchedule);
+                        p_dtInstallmentSchedule.AcceptChanges();
                     }
 
                 }
@@ -1503,9 +1503,9 @@ namespace Welririx.Billing
         /// Fills the view schedule data table with one row per installment plan.
         /// </summary>
         /// <param name="p_objInstallmentPlans">List of InstallmentPlan objects.</param>
-        /// <param name="p_dtInstallmentScheule">DataTable where the view schedule rows are added.</param>
+        /// <param name="p_dtInstallmentSchedule">DataTable where the view schedule rows are added.</param>
         /// <param name="p_dMonthlyScheduleStartdate">Start date of the monthly schedule.</param>
-        private Result LoadScheduleInstallmentViewDataTable(IInstallmentPlanCollection p_objInstallmentPlans, System.Data.DataTable p_dtInstallmentScheule, DateTime p_dMonthlyScheduleStartdate)
+        private Result LoadScheduleInstallmentViewDataTable(IInstallmentPlanCollection p_objInstallmentPlans, System.Data.DataTable p_dtInstallmentSchedule, DateTime p_dMonthlyScheduleStartdate)
         {
             Result result = Result.Success;
             System.Data.DataRow l_drInstallmentSchedule = null;
@@ -1514,7 +1514,7 @@ namespace Welririx.Billing
             {
                 foreach (IInstallmentPlan l_objInstallmentPlan in p_objInstallmentPlans)
                 {
-                    l_drInstallmentSchedule = p_dtInstallmentScheule.NewRow();
+                    l_drInstallmentSchedule = p_dtInstallmentSchedule.NewRow();
 
                     l_drInstallmentSchedule["gcSchemeKey"] = l_objInstallmentPlan.InstallmentScheme.InstallmentSchemeKey;
                     l_drInstallmentSchedule["gcSchemeCode"] = l_objInstallmentPlan.InstallmentScheme.Description;
@@ -1528,8 +1528,8 @@ namespace Welririx.Billing
                         result += FillInstallmentViewSchedule(l_objInstallmentPlan.InstallmentPlanKey, l_drInstallmentSchedule, p_dMonthlyScheduleStartdate);
                         if (result.IsSuccess)
                         {
-                            p_dtInstallmentScheule.Rows.Add(l_drInstallmentSchedule);
-                            p_dtInstallmentScheule.AcceptChanges();
+                            p_dtInstallmentSchedule.Rows.Add(l_drInstallmentSchedule);
+                            p_dtInstallmentSchedule.AcceptChanges();
                         }
                     }
 
@@ -1555,17 +1555,17 @@ namespace Welririx.Billing
             Result result = Result.Success;
             DataTable l_dtSchemeKeys = p_dtInstallmentSchedule.DefaultView.ToTable(true, new string[1] { "gcSchemeKey" });
             result += SwapView(m_DISPLAYINSTALLMENTSETUPUCC, PagePath + "/" + m_BLANKINSTALMENTSETUPUCC);
-            GroupArea l_gaSplitsArea = FindControl(m_INSTALLMENTSETUPGroupArea) as GroupArea;
-            if (l_gaSplitsArea != null)
+            GroupArea l_gaInstallmentSetup = FindControl(m_INSTALLMENTSETUPGroupArea) as GroupArea;
+            if (l_gaInstallmentSetup != null)
             {
-                l_gaSplitsArea.Controls.Clear();
-                DynamicGUI l_dgSplitsArea = new DynamicGUI(l_gaSplitsArea);
+                l_gaInstallmentSetup.Controls.Clear();
+                DynamicGUI l_dgInstallmentSetup = new DynamicGUI(l_gaInstallmentSetup);
 
                 int l_iPositionRow = 1;
                 foreach (DataRow l_drInstallmentScheme in l_dtSchemeKeys.Rows)
                 {
                     DataRow[] l_drInstallmentSchemes = p_dtInstallmentSchedule.Select("gcSchemeKey = " + l_drInstallmentScheme["gcSchemeKey"]);
-                    result += AddSchemeTextTemplate(l_dgSplitsArea, "sTextTemplate" + l_drInstallmentSchemes[0]["gcSchemeKey"],
+                    result += AddSchemeTextTemplate(l_dgInstallmentSetup, "sTextTemplate" + l_drInstallmentSchemes[0]["gcSchemeKey"],
                                            "Scheme" + l_drInstallmentSchemes[0]["gcSchemeKey"],
                                            "SCHEME",
                                            "SchemeDESC" + l_drInstallmentSchemes[0]["gcSchemeKey"],

@@ -25,7 +25,7 @@ namespace Welririx.Billing
 		private const string m_INSTALLMENTGROUPUCC		= "UCCInstallmentGroup";
 		private const string m_DEFAULTGROUPLabel		= "lblDefaultGroup";
 		private const string m_INSTALLMENTGROUPUserControl = "InstallmentsGroup.ascx";
-		private const string m_INSTALLMENTGROUPLabel	= "ebInstallmentGroupName";
+		private const string m_INSTALLMENTGROUPEditBox	= "ebInstallmentGroupName";
 		private const string m_UNACCEPTABLESCHEME		= "UNACCEPTABLESCHEME";
 		private const string m_INVALIDGROUP				= "INVALIDGROUP";
 		private const string m_INVALIDGROUPTYPE			= "INVALIDGROUPTYPE";
@@ -356,8 +356,8 @@ namespace Welririx.Billing
 						l_oResult += GetMessage( m_INVALIDGROUP, out l_sMessage );
 						if ( l_oResult.IsSuccess )
 						{
-							l_oResult += base.Page.AddCommand( new CmdSetValidationMsg(m_INSTALLMENTGROUPLabel, l_sMessage));
-							l_oResult += base.Page.AddCommand( new CmdSetFocus(m_INSTALLMENTGROUPLabel));
+							l_oResult += base.Page.AddCommand( new CmdSetValidationMsg(m_INSTALLMENTGROUPEditBox, l_sMessage));
+							l_oResult += base.Page.AddCommand( new CmdSetFocus(m_INSTALLMENTGROUPEditBox));
 						}
 					}
 				}

@@ -39,7 +39,7 @@ namespace Welririx.Billing
 		public struct ResultCodesApplet
 		{
 			public static long NULLComponent = 0L;
-			public static long NOTFOUNDCcontrol = 1L;
+			public static long NOTFOUNDControl = 1L;
 			public static long FAILEDLoad = 2L;
 		};
 
@@ -341,7 +341,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-				result += new Result(this,ResultCodesApplet.NOTFOUNDCcontrol,ResultSeverity.Error, 
+				result += new Result(this,ResultCodesApplet.NOTFOUNDControl,ResultSeverity.Error, 
                     ServerApplication.Strings.LoadLocalString("InstallmentsModifySchemeApplet_OnClickADDInstallmentPlanNullPlanGridObj"));
 			}
 			return result ;
@@ -395,7 +395,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-				result += new Result(this,ResultCodesApplet.NOTFOUNDCcontrol,ResultSeverity.Error, 
+				result += new Result(this,ResultCodesApplet.NOTFOUNDControl,ResultSeverity.Error, 
                     ServerApplication.Strings.LoadLocalString("InstallmentsModifySchemeApplet_OnClickUpdateInstallmentPlanNullPlanGridObj"));
 			}
 			return result ;		
@@ -435,7 +435,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-				result += new Result(this,ResultCodesApplet.NOTFOUNDCcontrol,ResultSeverity.Error, 
+				result += new Result(this,ResultCodesApplet.NOTFOUNDControl,ResultSeverity.Error, 
                     ServerApplication.Strings.LoadLocalString("InstallmentsModifySchemeApplet_OnClickDeleteInstallmentPlanNullGroupGridObj"));
 			}
 			return result;
@@ -488,7 +488,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-				result += new Result(this,ResultCodesApplet.NOTFOUNDCcontrol,ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("InstallmentsModifySchemeApplet_DisablePageControlsGroupAreaControlNotFound"));
+				result += new Result(this,ResultCodesApplet.NOTFOUNDControl,ResultSeverity.Error, ServerApplication.Strings.LoadLocalString("InstallmentsModifySchemeApplet_DisablePageControlsGroupAreaControlNotFound"));
 			}
 			return result;
 		}
@@ -623,7 +623,7 @@ namespace Welririx.Billing
 					}
 					else
 					{
-						result += new Result(this,ResultCodesApplet.NOTFOUNDCcontrol,ResultSeverity.Error, 
+						result += new Result(this,ResultCodesApplet.NOTFOUNDControl,ResultSeverity.Error, 
                             ServerApplication.Strings.LoadLocalString("InstallmentsModifySchemeApplet_LoadInstallmentPlansPlanGridObjNotFound"));
 					}
 
@@ -700,7 +700,7 @@ namespace Welririx.Billing
 			}
 			else
 			{
-				result += new Result(this,ResultCodesApplet.NOTFOUNDCcontrol,ResultSeverity.Error, 
+				result += new Result(this,ResultCodesApplet.NOTFOUNDControl,ResultSeverity.Error, 
                     ServerApplication.Strings.LoadLocalString("InstallmentsModifySchemeApplet_RefreshInstallmentPlansNullPlanGridObj"));
 			}
 			
@@ -857,11 +857,11 @@ namespace Welririx.Billing
 					break;
 				case FixedChargesFrequency.Yearly:
 				{
-					string s_FrequencyMessage = NullDefault.StringDefault;
-					result += GetMessage(m_INVALIDFREQUENCY,out s_FrequencyMessage);
-					if(result.IsSuccess && s_FrequencyMessage.Length > 0)
+					string sFrequencyMessage = NullDefault.StringDefault;
+					result += GetMessage(m_INVALIDFREQUENCY,out sFrequencyMessage);
+					if(result.IsSuccess && sFrequencyMessage.Length > 0)
 					{
-						result += this.Page.AddCommand(new CmdSetValidationMsg(m_FREQUENCYDropDown,s_FrequencyMessage));
+						result += this.Page.AddCommand(new CmdSetValidationMsg(m_FREQUENCYDropDown,sFrequencyMessage));
 						result += this.Page.AddCommand(new CmdSetFocus(m_FREQUENCYDropDown));
 					}
 					return result;
@@ -1083,11 +1083,11 @@ namespace Welririx.Billing
 				{
 					if(iRecordCount > NullDefault.IntDefault)
 					{
-						string psGroupMessage = NullDefault.StringDefault;
-						result += GetMessage(m_INVALIDSCHEMENAME,out psGroupMessage);
+						string sSchemeNameMessage = NullDefault.StringDefault;
+						result += GetMessage(m_INVALIDSCHEMENAME,out sSchemeNameMessage);
 						if(result.IsSuccess)
 						{
-							result += this.Page.AddCommand(new CmdSetValidationMsg(m_INSTALLMENTSCHEMEEditBox,psGroupMessage));
+							result += this.Page.AddCommand(new CmdSetValidationMsg(m_INSTALLMENTSCHEMEEditBox,sSchemeNameMessage));
 							result += this.Page.AddCommand(new CmdSetFocus(m_INSTALLMENTSCHEMEEditBox));
 						}
 						p_bProceed = false;

@@ -948,9 +948,9 @@ namespace Welririx.Billing
 
 			if (p_tnwEditInstallmentNode != null)
 			{
-				MenuCommand								_mcReplaceGroup				= new MenuCommand("Create Installments Group", "OnClickInstallmentGroup");	
+				MenuCommand								_mcCreateGroup				= new MenuCommand("Create Installments Group", "OnClickInstallmentGroup");	
 
-				p_tnwEditInstallmentNode.ContextMenu.Add(_mcReplaceGroup);
+				p_tnwEditInstallmentNode.ContextMenu.Add(_mcCreateGroup);
 			}
 			else
 			{
