@@ -51,7 +51,7 @@ namespace Welririx.Billing
         /// <summary>
         /// The PageURL of the InstallmentsCreateSchedule applet.
         /// </summary>
-        protected override string PageUrl { get { return PagePath + "/InstallmentsCreateSchedule.aspx"; } }
+        protected override string PageUrl { get { return PagePath + "/" + m_INSTALLMENTSCREATESCHEDULEPage; } }
         private const string m_INSTALLMENTSETUP = "InstallmentSetup";
         private const string m_INSTALLMENTGROUPMoniker = "Welririx.Billing.InstallmentGroup";
         private const string m_INSTALLMENTSCHEMESMoniker = "Welririx.Billing.InstallmentSchemeCollection";
